@@ -151,7 +151,8 @@ namespace Zenrorel.Net
 		/// <param name="name">The key of the item to retrieve.</param>
 		public IList<IServerData> GetObjectList(string name)
 		{
-			return Data[name] as IList<IServerData>;
+			// IList<T> is invariant, so a list of request data is read through the covariant IEnumerable.
+			return Data[name] is IEnumerable<IServerData> list ? new List<IServerData>(list) : null;
 		}
 
 		/// <summary>
