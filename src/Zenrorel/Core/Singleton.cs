@@ -13,6 +13,24 @@ namespace Zenrorel.Core
 		/// own instance and its own flag.
 		/// </summary>
 		protected static T instance = null;
+
+		/// <summary>
+		/// The T attached to a GameObject, else a T added to a new GameObject named after T, so
+		/// that SendMessage to that name reaches it. Null once IsDestroyed.
+		/// </summary>
+		public static T Instance
+		{
+			get
+			{
+				if (isDestroyed) return null;
+				if (instance == null)
+				{
+					instance = FindObjectOfType<T>();
+					if (instance == null) instance = new GameObject(typeof(T).Name).AddComponent<T>();
+				}
+				return instance;
+			}
+		}
 		
 		public static bool IsDestroyed { get { return isDestroyed; } }
 		private static bool isDestroyed = false;
