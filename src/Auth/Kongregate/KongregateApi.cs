@@ -477,6 +477,7 @@ namespace Zenrorel.Net.Auth.Kongregate
             // The reply has no error detail, so a fixed message is used.
             if (!success) result.Error = "Unknown Error";
             CallCallback(callbackId, result);
+            if (success) OnItemPurchased();
         }
 
         public void OnKongregatePurchaseItemsRemote(string parameters)
@@ -491,6 +492,7 @@ namespace Zenrorel.Net.Auth.Kongregate
             KongregateResult result = new KongregateResult {Success = success, Data = data};
             if (!success) result.Error = "Unknown Error";
             CallCallback(callbackId, result);
+            if (success) OnItemPurchased();
         }
 
         public void OnKongregateRequestUserItemList(string parameters)
@@ -531,6 +533,11 @@ namespace Zenrorel.Net.Auth.Kongregate
         private void OnUserSignedInFailed()
         {
             if (UserSignedInFailed != null) UserSignedInFailed(this, EventArgs.Empty);
+        }
+
+        private void OnItemPurchased()
+        {
+            if (ItemPurchased != null) ItemPurchased(this, EventArgs.Empty);
         }
         #endregion
     }
