@@ -22,5 +22,6 @@ api.UserSignedIn += (sender, args) =>
 {
 	Console.WriteLine("Signed in: " + api.UserName + " (id " + api.UserId + ", token " + api.GameAuthToken + ")");
 	api.RequestUserItemList(result => Console.WriteLine("Item list: " + result.Data));
+	api.Authenticate(api.UserId.ToString(), api.GameAuthToken, result => Console.WriteLine("Authenticate: " + result.Data));
 };
 api.Init();

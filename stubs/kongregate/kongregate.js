@@ -1,6 +1,7 @@
 // A plain stand-in for the Kongregate page and site, not Kongregate's code: written from what
-// KongregateApi sends, it serves the page's JS API (kongregateUnitySupport and kongregate) from the
-// one small store below. Purchases answer unpaid unless a test's own call sets store.paid.
+// KongregateApi sends, it serves the page's JS API (kongregateUnitySupport and kongregate) and the
+// site's REST answers (serveRequest, which the UnityEngine stand-in's WWW calls) from the one small
+// store below. Purchases answer unpaid unless a test's own call sets store.paid.
 var store = {
 	apiKey: 'example-game-api-key',
 	guest: { id: 0, name: 'Guest', token: '', items: [] },
@@ -79,3 +80,38 @@ var kongregate = {
 		submit: function (name, value) { store.shown.stat = { name: name, value: value }; }
 	}
 };
+
+// The site, at the page's origin: query strings and POST bodies are url-encoded, answers are JSON.
+function serveRequest(method, url, body) {
+	var parts = url.split('?');
+	var path = parts[0];
+	var fields = {};
+	((method === 'POST' ? body : parts[1]) || '').split('&').forEach(function (pair) {
+		var field = pair.split('=').map(function (text) { return decodeURIComponent(text.replace(/\+/g, ' ')); });
+		if (field[0]) fields[field[0]] = field[1];
+	});
+	var user = findAccount(fields.user_id, fields.username);
+	var signedIn = fields.api_key === store.apiKey && user && user.token === fields.game_auth_token;
+	function answer(status, value) { return { status: status, text: JSON.stringify(value) }; }
+	function fail(status, description) { return answer(status, { success: false, error: status, error_description: description }); }
+
+	if (path === '/api/authenticate.json')
+		return signedIn ? answer(200, { success: true, user_id: user.id, username: user.name }) : fail(403, 'Invalid user, token or api key');
+	if (path === '/api/items.json')
+		return fields.api_key === store.apiKey ? answer(200, { success: true, items: store.catalog }) : fail(403, 'Invalid api key');
+	if (path === '/api/private_message') {
+		if (!user) return fail(404, 'No such user');
+		user.messages.push(fields.content);
+		return answer(200, { success: true });
+	}
+	if (path === '/api/user_info.json')
+		return user ? answer(200, { success: true, user_id: user.id, username: user.name }) : fail(404, 'No such user');
+	if (path === '/api/use_item.json') {
+		if (!signedIn) return fail(403, 'Invalid user, token or api key');
+		var item = user.items.filter(function (owned) { return owned.id == fields.id; })[0];
+		if (!item) return fail(404, 'The user does not own that item');
+		user.items.splice(user.items.indexOf(item), 1);
+		return answer(200, { success: true });
+	}
+	return fail(404, 'Not found');
+}

@@ -23,6 +23,7 @@ namespace Zenrorel.Tests
 		{
 			Application.OpenPage("kongregate.js");
 			api = KongregateApi.Instance;
+			api.apiKey = (string)Application.Evaluate("store.apiKey");
 		}
 
 		[Fact]
@@ -88,8 +89,8 @@ namespace Zenrorel.Tests
 			api.RequestUserItemList("brook", result => named = result);
 			api.RequestUserItemList("nobody", result => unknown = result);
 
-			Assert.Equal(new[] { "sword" }, Identifiers(mine));
-			Assert.Equal(new[] { "shield" }, Identifiers(named));
+			Assert.Equal(new[] { "sword" }, Identifiers(mine, "data"));
+			Assert.Equal(new[] { "shield" }, Identifiers(named, "data"));
 			Assert.False(unknown.Success);
 			Assert.Equal("Unknown Error", unknown.Error);
 		}
@@ -113,7 +114,7 @@ namespace Zenrorel.Tests
 			Assert.True(paid.Success);
 			Assert.Equal(1, purchased);
 			Assert.Null(empty);
-			Assert.Equal(new[] { "sword", "potion", "shield" }, Identifiers(items));
+			Assert.Equal(new[] { "sword", "potion", "shield" }, Identifiers(items, "data"));
 		}
 
 		[Fact]
@@ -162,11 +163,85 @@ namespace Zenrorel.Tests
 			Assert.Equal("wins=3", Application.Evaluate("store.shown.stat.name + '=' + store.shown.stat.value"));
 		}
 
-		private static IEnumerable<string> Identifiers(KongregateResult result)
+		[Fact]
+		public void AuthenticateChecksTheUsersToken()
 		{
-			Assert.True(result.Success);
-			return JsonDocument.Parse((string)result.Data).RootElement.GetProperty("data").EnumerateArray()
-				.Select(item => item.GetProperty("identifier").GetString());
+			api.ShowRegistrationBox();
+			KongregateRESTResult valid = null, wrong = null;
+
+			api.Authenticate(api.UserId.ToString(), api.GameAuthToken, result => valid = result);
+			api.Authenticate(api.UserId.ToString(), "not-the-token", result => wrong = result);
+
+			Assert.True(valid.Success);
+			Assert.Equal("ada", Json(valid).GetProperty("username").GetString());
+			Assert.False(wrong.Success);
+			Assert.Equal("403 Forbidden", wrong.Error);
+			Assert.False(Json(wrong).GetProperty("success").GetBoolean());
+		}
+
+		[Fact]
+		public void RequestAvailableItemsListsTheCatalog()
+		{
+			KongregateRESTResult items = null;
+
+			api.RequestAvailableItems(result => items = result);
+
+			Assert.True(items.Success);
+			Assert.Equal(new[] { "sword", "shield", "potion" }, Identifiers(items, "items"));
+		}
+
+		[Fact]
+		public void OfflinePrivateMessagesReachTheAccountByIdAndByName()
+		{
+			KongregateRESTResult byId = null, byName = null;
+
+			api.OfflinePrivateMessage(1002, "tea & cake", result => byId = result);
+			api.OfflinePrivateMessage("brook", "1 + 1 = 2", result => byName = result);
+
+			Assert.True(byId.Success);
+			Assert.True(byName.Success);
+			Assert.Equal("tea & cake|1 + 1 = 2", Application.Evaluate("store.accounts[1].messages.join('|')"));
+		}
+
+		[Fact]
+		public void UserInfoByIdAndByName()
+		{
+			KongregateRESTResult byId = null, byName = null, unknown = null;
+
+			api.UserInfo(1002, result => byId = result);
+			api.UserInfo("ada", result => byName = result);
+			api.UserInfo("nobody", result => unknown = result);
+
+			Assert.Equal("brook", Json(byId).GetProperty("username").GetString());
+			Assert.Equal(1001, Json(byName).GetProperty("user_id").GetInt32());
+			Assert.False(unknown.Success);
+			Assert.Equal("404 Not Found", unknown.Error);
+		}
+
+		[Fact]
+		public void UseItemRemovesTheItemOnce()
+		{
+			api.ShowRegistrationBox();
+			KongregateRESTResult used = null, again = null;
+			KongregateResult items = null;
+
+			api.UseItem(api.GameAuthToken, api.UserId.ToString(), "1", result => used = result);
+			api.UseItem(api.GameAuthToken, api.UserId.ToString(), "1", result => again = result);
+			api.RequestUserItemList(result => items = result);
+
+			Assert.True(used.Success);
+			Assert.False(again.Success);
+			Assert.Empty(Identifiers(items, "data"));
+		}
+
+		private static JsonElement Json(KongregateResult result)
+		{
+			return JsonDocument.Parse((string)result.Data).RootElement;
+		}
+
+		private static IEnumerable<string> Identifiers(KongregateResult result, string listName)
+		{
+			return Json(result).GetProperty(listName).EnumerateArray().Select(item => item.GetProperty("identifier").GetString());
 		}
 	}
 }
