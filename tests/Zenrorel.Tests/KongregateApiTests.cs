@@ -83,6 +83,7 @@ namespace Zenrorel.Tests
 		public void ItemListsComeBackToTheirCallbacks()
 		{
 			api.ShowRegistrationBox();
+			Application.ExternalEval("store.accounts[1].items[0].identifier = 'shield|oak'");
 			KongregateResult mine = null, named = null, unknown = null;
 
 			api.RequestUserItemList(result => mine = result);
@@ -90,7 +91,7 @@ namespace Zenrorel.Tests
 			api.RequestUserItemList("nobody", result => unknown = result);
 
 			Assert.Equal(new[] { "sword" }, Identifiers(mine, "data"));
-			Assert.Equal(new[] { "shield" }, Identifiers(named, "data"));
+			Assert.Equal(new[] { "shield|oak" }, Identifiers(named, "data"));
 			Assert.False(unknown.Success);
 			Assert.Equal("Unknown Error", unknown.Error);
 		}
@@ -132,6 +133,10 @@ namespace Zenrorel.Tests
 			Assert.Equal(1, purchased);
 			Assert.Equal("order-7", Application.Evaluate("store.shown.orderInfo"));
 			Assert.Equal("offers", Application.Evaluate("store.shown.kredPurchaseDialog"));
+
+			Application.ExternalEval("kongregate.mtx.purchaseItemsRemote = function (orderInfo, callback) { callback({ success: true, order: orderInfo }); }");
+			api.PurchaseItemsRemote("gold|50", result => remote = result);
+			Assert.Equal("gold|50", Json(remote).GetProperty("order").GetString());
 		}
 
 		[Fact]

@@ -484,7 +484,7 @@ namespace Zenrorel.Net.Auth.Kongregate
         {
             Debug.Log("OnKongregatePurchaseItemsRemote");
             Debug.Log(parameters);
-            string[] results = parameters.Split('|');
+            string[] results = parameters.Split(new[] {'|'}, 3);
             int callbackId = Int32.Parse(results[0]);
             bool success = Boolean.Parse(results[1]);
             string data = results[2];
@@ -499,7 +499,7 @@ namespace Zenrorel.Net.Auth.Kongregate
         {
             Debug.Log("OnKongregateRequestUserItemList");
             Debug.Log(parameters);
-            string[] results = parameters.Split('|');
+            string[] results = parameters.Split(new[] {'|'}, 3);
             int callbackId = Int32.Parse(results[0]);
             bool success = Boolean.Parse(results[1]);
             string data = results[2];
