@@ -239,10 +239,9 @@ namespace Zenrorel.Net.Auth.Kongregate
 
         public void ShowRegistrationBox()
         {
-            // Each call adds another login listener, so repeated calls send one sign-in message
-            // per listener.
+            // The login listener is added to the page once, so each login sends one sign-in message.
             Application.ExternalEval(
-                "kongregate.services.addEventListener('login', function(){" +
+                "kongregate.services.kongregateApiLogin || kongregate.services.addEventListener('login', kongregate.services.kongregateApiLogin = function(){" +
                     "\tvar services = kongregate.services;" +
                     "\tvar params=[services.getUserId(), services.getUsername(), services.getGameAuthToken()].join('|');" +
                     "\tkongregateUnitySupport.getUnityObject().SendMessage('KongregateApi', 'OnKongregateUserSignedIn', params);" +
