@@ -16,7 +16,7 @@ namespace Zenrorel.Net.Auth.Kongregate
     /// 
     /// using UnityEngine;
     /// 
-    /// public class Foo : MonoBehavior
+    /// public class Foo : MonoBehaviour
     /// {
     ///     public bool loaded = false;
     /// 
@@ -96,7 +96,7 @@ namespace Zenrorel.Net.Auth.Kongregate
         /// </summary>
         public string apiKey;
 
-        #region MonoBehavior Methods
+        #region MonoBehaviour Methods
 
         private void Awake()
         {
