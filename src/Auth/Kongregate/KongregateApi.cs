@@ -82,7 +82,7 @@ namespace Zenrorel.Net.Auth.Kongregate
         /// <summary>
         /// Static and only ever incremented, so ids are never reused while the process lives.
         /// </summary>
-        private static int callbackId = 0;
+        private static int nextCallbackId = 0;
 
         private const string AUTHENTICATE_REST_URL      = "/api/authenticate.json?user_id={1}&game_auth_token={2}&api_key={0}";
         private const string ITEMS_REST_URL             = "/api/items.json?api_key={0}";
@@ -384,9 +384,9 @@ namespace Zenrorel.Net.Auth.Kongregate
         private int RegisterCallback(Action<KongregateResult> callback)
         {
             // Hands out 0, 1, 2, … in registration order.
-            int id = callbackId;
+            int id = nextCallbackId;
             callbacks.Add(id, callback);
-            callbackId++;
+            nextCallbackId++;
             return id;
         }
 
